@@ -1,12 +1,11 @@
 using Photon.Pun;
+using RandomItemGenerating;
 using RandomItemGeneratingGUI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Networking;
-using UnityEngine.Rendering;
 using static ItemInstanceDataHandler;
 using static RandomItemGenerating.Plugin;
 using static RandomItemGeneratingGUI.RandomItemGeneratingGUI;
@@ -20,8 +19,8 @@ namespace ItemSpawner
         private static readonly System.Random random = new();
         public static List<Item> randomItemPool = new(ItemDatabase.Instance.Objects);
         /// <summary>
-        /// Written by the Harmony room postfixes; true only when CreateRoom was called after the
-        /// last JoinRoom.
+        /// Written by the Harmony room postfixes; true only when a CreateRoom after the last
+        /// JoinRoom succeeded.
         /// </summary>
         public static bool LastHostedThisLobby = false;
         private void Start()

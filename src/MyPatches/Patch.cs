@@ -22,7 +22,7 @@ namespace MyPatches
         public static void PostFix(bool __result)
         {
             // Set whatever CreateRoom returned.
-            LastHostedThisLobby = true;
+            LastHostedThisLobby = __result;
         }
     }
 }
