@@ -13,8 +13,6 @@ public class Item : MonoBehaviour
 
 public class Backpack : MonoBehaviour { }
 
-public class LootData : MonoBehaviour { }
-
 public class ItemDatabase
 {
     public static ItemDatabase Instance = new();

@@ -88,8 +88,6 @@ namespace ItemSpawner
                 // Skipped players get nothing, and no item is redrawn for them.
                 if (player.data.dead || player.data.fullyPassedOut) { return; }
 
-                var objData = item.GetComponent<LootData>();
-                
                 try
                 {
                     // A backpack item goes to the empty backpack slot; otherwise it is handled
