@@ -60,7 +60,6 @@ namespace ItemSpawner
                 Item item = new();
                 if (spawningRandomItemPool.Length != 0)
                 {
-                    int rand = 0;
                     List<Character> activePlayers = Character.AllCharacters.Where(plr => plr != null && plr.gameObject.activeSelf).ToList();
                     for (int i = 0; i < activePlayers.Count; i++)
                     {
@@ -68,8 +67,7 @@ namespace ItemSpawner
                         // item; on a ten-item pool Next(0, 10) gives 0 to 9.
                         if (i == 0 || !sameItemForAll)
                         {
-                            rand = random.Next(0, spawningRandomItemPool.Length);
-                            item = spawningRandomItemPool[rand];
+                            item = spawningRandomItemPool[random.Next(0, spawningRandomItemPool.Length)];
                         }
                         Spawn(item, activePlayers[i]);
                     }
