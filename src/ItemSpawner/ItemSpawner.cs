@@ -92,7 +92,7 @@ namespace ItemSpawner
                     // like any other item.
                     if (item.gameObject.GetComponent<Backpack>() != null && player.player.backpackSlot.IsEmpty() )
                     {
-                        player.player.AddItem(item.itemID, out var s);
+                        player.player.AddItem(item.itemID, out _);
                     }
                     else
                     {
@@ -103,7 +103,7 @@ namespace ItemSpawner
                         {
                             if (player.player.itemSlots[i].IsEmpty())
                             {
-                                player.player.AddItem(item.itemID, out var itemSlot);
+                                player.player.AddItem(item.itemID, out _);
                                 spawned = true;
                                 player.refs.afflictions.UpdateWeight();
                                 break;
